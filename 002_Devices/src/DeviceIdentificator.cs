@@ -42,7 +42,7 @@ namespace Devices
         public static string StartupPath()
         {
             string startupPath = Assembly.GetEntryAssembly().Location;
-            return startupPath.Substring(0, startupPath.LastIndexOf('\\'));
+            return Path.GetDirectoryName(startupPath);
         }
         /// <summary>
         /// Looks the device up in devices.xml by ID, applies its parameters and linearizations, and
@@ -74,7 +74,7 @@ namespace Devices
                 a_20 = 0;
             }
 
-            using (TextReader txr = new StreamReader(StartupPath() + '\\' + ConfPath))
+            using (TextReader txr = new StreamReader(Path.Combine(StartupPath(), ConfPath)))
             {
                 doc = XDocument.Load(txr);
 

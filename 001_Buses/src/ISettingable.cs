@@ -1,0 +1,9 @@
+namespace Buses
+{
+	/// <summary>
+	/// Интерфейс-метка для объектов, настройки которых можно изменить в окне настроек
+	/// </summary>
+	public interface ISettingable
+	{
+	}
+}
