@@ -82,7 +82,7 @@ namespace Controls
             dc.DrawLine(gray, new Point(Width - 7, bottomy + 7), new Point(Width - 2, bottomy + 10));
             dc.DrawLine(gray, new Point(Width - 7, bottomy + 13), new Point(Width - 2, bottomy + 10));
 
-            if (HistogramMode == HistMode.ModeHistogram)
+            if (HistogramMode == HistMode.ModeWindow)
             {
 
                 if (IsInverted)

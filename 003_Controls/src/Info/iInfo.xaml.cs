@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Devices;
 using Buses;
-using Controls.Calibration;
 using Controls.Properties;
 
 namespace Controls.Info {
@@ -54,7 +53,7 @@ namespace Controls.Info {
             string format = "X";
             // On MODBUS both bytes print in decimal, otherwise in hexadecimal. For example, a word
             // of 0x0315 shows as "03/2015" in hex and "03/2021" in decimal.
-            if (((IIdentification)Device).Protocol == Protocols.MODBUS) format = "";
+            if (((IIdentification)Device).Protocol == Protocols.Modbus) format = "";
             // The high byte of register 45 goes before the slash and the low byte after "/20".
             // Each byte is padded to two digits.
             byte hFiltr = (byte)(0x00FF & (RomOffset >> 8));

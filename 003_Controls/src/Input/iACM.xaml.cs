@@ -102,12 +102,12 @@ namespace Controls.Input
         }
 
         /// <summary>
-        /// This converts to register units by truncation, not rounding. For example, 230.00 V at
-        /// 0.01 gives 23000, and 5.5 A at 0.0001 gives 55000.
+        /// This converts to register units by rounding. For example, 230.00 V at 0.01 gives 23000,
+        /// and 5.5 A at 0.0001 gives 55000.
         /// </summary>
         private static ushort GetConfig(double data, double units)
         {
-            return (ushort)(data / units);
+            return (ushort)Math.Round(data / units);
         }
 
         /// <summary>
@@ -116,13 +116,13 @@ namespace Controls.Input
         /// </summary>
         private static ushort GetConfigLow(double data, double units)
         {
-            uint datav = (uint)(data / units);
+            uint datav = (uint)Math.Round(data / units);
             return (ushort)(datav & 0xFFFF);
         }
 
         private static ushort GetConfigHigh(double data, double units)
         {
-            uint datav = (uint)(data / units);
+            uint datav = (uint)Math.Round(data / units);
             return (ushort)((datav >> 16) & 0xFFFF);
         }
 
@@ -494,7 +494,7 @@ namespace Controls.Input
             {
                 try
                 {
-                    double dUrfNew = 0;
+                    double dUrfNew = _dPrimarUrf;
                     if (VoltageType == InputVoltageType.P2N)
                     {
                         AcceptValue(ref dUrfNew, value, 0, 2000000.0, "dPrimarUrf");
@@ -526,7 +526,7 @@ namespace Controls.Input
             {
                 try
                 {
-                    double dUrsNew = 0;
+                    double dUrsNew = _dPrimarUrs;
                     if (VoltageType == InputVoltageType.P2P)
                     {
                         AcceptValue(ref dUrsNew, value, 0, 2000000.0, "dPrimarUrs");
@@ -684,7 +684,7 @@ namespace Controls.Input
             {
                 try
                 {
-                    double dUlnew = 0;
+                    double dUlnew = _dVoltageLN;
                     if (VoltageType == InputVoltageType.P2N)
                     {
                         AcceptValue(ref dUlnew, value, 40.0, 550.0, "dVoltageLN");

@@ -146,12 +146,12 @@ namespace Controls.Input
 
             // Inverse of Reload: -1.50 with mlt 2 gives -300, stored as its two's-complement
             // ushort.
-            short cor1_band = (short)(cor1.Value * 100 * mlt);
+            short cor1_band = (short)Math.Round(cor1.Value * 100 * mlt);
             device.Write(43, (ushort)cor1_band);
 
             if (identificator.GetParameterBool("Second"))
             {
-                short cor2_band = (short)(cor2.Value * 100 * mlt);
+                short cor2_band = (short)Math.Round(cor2.Value * 100 * mlt);
                 device.Write(44, (ushort)cor2_band);
             }
         }

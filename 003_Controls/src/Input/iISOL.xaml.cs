@@ -122,8 +122,8 @@ namespace Controls.Input
         public void Save()
         {
             ushort ic_0 = device.Read(42);
-            // Keeps the high byte and bits 2-3; clearing bit 2 again below for non-thermo inputs
-            // is done by re-setting it from con4W.
+            // Keeps the high byte and bits 2-3; for non-thermo inputs bit 2 is cleared below and
+            // re-set from con4W.
             ic_0 &= 0xff0c;
             // Clears the filter field so the selected filter's encoding replaces it rather than
             // merging.
@@ -138,6 +138,7 @@ namespace Controls.Input
             }
             else
             {
+                ic_0 &= 0xfffb;
                 if (con2W.IsChecked == true)
                     ic_0 |= 2;
                 if (con4W.IsChecked == true)

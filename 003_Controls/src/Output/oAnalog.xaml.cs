@@ -138,7 +138,7 @@ namespace Controls.Output
             device.Write(0x002E, (ushort)outLow);  //46
             device.Write(0x002F, (ushort)outHigh); //47
 
-            shortVal = (short)(nmrCorrection.Value * (double)divideCoef);
+            shortVal = (short)Math.Round(nmrCorrection.Value * (double)divideCoef);
 
             device.Write(0x002B, (ushort)shortVal);  //43
         }

@@ -176,9 +176,9 @@ namespace Controls.Output
             device.Write(0x2F, unchecked((ushort)hightVal));
             
             ushort type = device.Read(0x2A);
-            // Clears the output range bits (3-4) and the invert bit (5) while keeping the filter
-            // bits and the rest; 4..20 mA is the state where both range bits stay clear.
-            type &= unchecked((ushort)(0xFFC7 | filter.filterMask));
+            // Clears the output range bits (3-4) and the invert bit (5) while keeping the rest; 4..20
+            // mA is the state where both range bits stay clear.
+            type &= 0xFFC7;
             if (chkInvert.IsChecked == true)
                 type |= 0x20;
             if (out0_20mA.IsChecked == true)

@@ -113,10 +113,10 @@ namespace Controls.Output
             {
                 ushort hightestCode = device.Read(0x20);
                 device.Write(0x2E, hightestCode);
-                device.Write(0x30, (ushort)(int)(nmrMin.Value * (double)div));
+                device.Write(0x30, (ushort)(int)Math.Round(nmrMin.Value * (double)div));
                 // Stored as max minus width so Reload can add the width back.
-                device.Write(0x31, (ushort)(int)((nmrMax.Value - nmrWidth.Value) * (double)div));
-                int width = (int)(nmrWidth.Value * (double)div);
+                device.Write(0x31, (ushort)(int)Math.Round((nmrMax.Value - nmrWidth.Value) * (double)div));
+                int width = (int)Math.Round(nmrWidth.Value * (double)div);
                 // Inversion is kept as the sign of the width, not as a separate bit.
                 if (chkInvert.IsChecked == true)
                     width *= -1;
@@ -124,8 +124,8 @@ namespace Controls.Output
             }
             else
             {
-                device.Write(0x2E, (ushort)(int)(nmrLow.Value * (double)div));
-                int width = (int)((nmrHight.Value - nmrLow.Value) * (double)div);
+                device.Write(0x2E, (ushort)(int)Math.Round(nmrLow.Value * (double)div));
+                int width = (int)Math.Round((nmrHight.Value - nmrLow.Value) * (double)div);
                 if (chkInvert.IsChecked == true)
                     width *= -1;
                 device.Write(0x2F, unchecked((ushort)(width)));
