@@ -254,6 +254,7 @@ namespace DorneZa
 
 		private void btnClose_Click(object sender, RoutedEventArgs e)
 			{
+			Close();
 			}
 
 		}

@@ -13,8 +13,9 @@ namespace DorneZa
         {
             InitializeComponent();
 
-            // The setting is 1-based and the list is 0-based: setting 1 selects Czech and 2
-            // selects English. A setting of 0 gives -1, which means no selection.
+            // The setting is 1-based and the list is 0-based: setting 1 selects English and 2
+            // selects Czech, as App.IdentifyLanguage reads them. A setting of 0 gives -1, which
+            // means no selection.
             int index = Properties.Settings.Default.Language - 1;
             lLanguage.SelectedIndex = index;
         }

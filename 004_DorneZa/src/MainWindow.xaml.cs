@@ -5,10 +5,10 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.Imaging;
 using Microsoft.Win32;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using System.Text;
 using System.Reflection;
-using DorneZa.Parameters;
+using Controls;
 using Buses;
 using System.Threading;
 using DorneZa.SearchWindow;
@@ -291,7 +291,7 @@ namespace DorneZa
                 Protocol = protocol;
                 switch (protocol)
                 {
-                    case Protocols.MODBUS:
+                    case Protocols.Modbus:
                         Bus = new Buses.Modbus();
                         Buses.Modbus mbBus = Bus as Buses.Modbus;
                         Devices.DeviceModbus mbDevice = new DeviceModbus();
@@ -306,7 +306,7 @@ namespace DorneZa
                         break;
                     // The analog protocol always uses 19200 baud, no parity and one stop bit; only
                     // the port name comes from the saved settings, and no address is set.
-                    case Protocols.ANALOG:
+                    case Protocols.Analog:
                         Buses.ASCIIbus anBus = new Buses.ASCIIbus();
                         Bus = anBus;
                         Devices.DeviceAnalog anDevice = new DeviceAnalog();
@@ -363,7 +363,7 @@ namespace DorneZa
             if (Device == null) return;
             switch (Protocol)
             {
-                case Protocols.MODBUS:
+                case Protocols.Modbus:
                     Buses.Modbus mbBus = Bus as Buses.Modbus;
                     Devices.DeviceModbus mbDevice = Device as DeviceModbus;
 
@@ -385,7 +385,7 @@ namespace DorneZa
                     break;
                 // For analog only the port is stored, because the other line settings are fixed in
                 // SelectProtocol.
-                case Protocols.ANALOG:
+                case Protocols.Analog:
                     Buses.ASCIIbus anBus = Bus as Buses.ASCIIbus;
                     Devices.DeviceAnalog anDevice = Device as DeviceAnalog;
 
@@ -398,7 +398,7 @@ namespace DorneZa
         /// </summary>
         private void btnModbus_Click(object sender, RoutedEventArgs e)
         {
-            SelectProtocolAsync(Protocols.MODBUS);
+            SelectProtocolAsync(Protocols.Modbus);
         }
         /// <summary>
         /// Метод смены выбранного протокола обмена.
@@ -614,7 +614,7 @@ namespace DorneZa
         /// <summary>
         /// Метод запускает процесс с правами админа.
         /// </summary>
-        static int RunAsAdmin(string argument)
+        internal static int RunAsAdmin(string argument)
         {
             ProcessStartInfo info = new ProcessStartInfo();
             info.FileName = Process.GetCurrentProcess().MainModule.FileName;
@@ -695,7 +695,7 @@ namespace DorneZa
         /// </summary>
         private void btnAnalog_Click(object sender, RoutedEventArgs e)
         {
-            SelectProtocolAsync(Protocols.ANALOG);
+            SelectProtocolAsync(Protocols.Analog);
         }
         /// <summary>
         /// Метод выбирает протокол ASCII
