@@ -30,6 +30,7 @@ namespace DorneZa
 
 		private void Application_Startup(object sender, StartupEventArgs e)
 			{
+			ShutdownMode = ShutdownMode.OnExplicitShutdown;
 			try
 				{
 				IdentifyLanguage();
@@ -100,6 +101,7 @@ namespace DorneZa
 				ExHandler.Handle(ex);
 				}
 
+			ShutdownMode = ShutdownMode.OnMainWindowClose;
 			this.MainWindow.Show();
 			}
 
@@ -111,10 +113,12 @@ namespace DorneZa
 				{
 				case 1:
 					System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-US");
+					System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
 					return;
 
 				case 2:
 					System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("cs-CZ");
+					System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
 					return;
 
 				default:

@@ -711,8 +711,8 @@ namespace DorneZa
             {
                 btnHelp_Click(sender, null);
             }
-            // F1 works even with the ribbon disabled; F5 and Ctrl+S only work while it is enabled.
-            if (!Ribbon.IsEnabled) return;
+            // F1 works on the protocol selector too; F5 and Ctrl+S only work while the home tab is enabled.
+            if (!HomeTab.IsEnabled) return;
             if (e.Key == System.Windows.Input.Key.F5)
             {
                 btnReload_Click(sender, null);

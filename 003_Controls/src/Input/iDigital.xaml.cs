@@ -94,6 +94,8 @@ namespace Controls.Input
             int mlt = ((device.Read(41) & 16) >> 4);
             if (mlt == 0)
                 mlt = 2;
+            cor1.Minimum = cor2.Minimum = -327.68 / mlt;
+            cor1.Maximum = cor2.Maximum = 327.67 / mlt;
 
             short cor1_band = (short)device.Read(43);
 

@@ -75,6 +75,8 @@ namespace Controls.Output
 
             decimal shortVal = (short)device.Read(0x002B);  //43
             shortVal /= divideCoef;
+            nmrCorrection.Minimum = (double)(-32768 / divideCoef);
+            nmrCorrection.Maximum = (double)(32767 / divideCoef);
             nmrCorrection.Value = Convert.ToDouble(shortVal);
         }
         /// <summary>
