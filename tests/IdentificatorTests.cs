@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Buses;
 using Devices;
@@ -15,15 +16,25 @@ namespace Tests
             var bus = new ASCIIbus(line.App);
             var device = new DeviceAnalog { Bus = bus };
             bus.Open();
-            LinIdentificator pt100 = LinIdentificator.GetAllIdentificator("pt100").Single();
-            device.DataBlock(0, 35, pt100.elem.Value.Split(' ').Select(w => Convert.ToUInt16(w, 16)).ToList());
+            // A table without a class attribute, with Pt100's a00 and a20, is passed over.
+            string noClass = Path.Combine(DeviceIdentificator.StartupPath(), "NoClass.lin.xml");
+            File.WriteAllText(noClass, "<Linears><Linear Name=\"Plain\" a00=\"FF38\" a20=\"0352\" /></Linears>");
+            try
+            {
+                LinIdentificator pt100 = LinIdentificator.GetAllIdentificator("pt100").Single();
+                device.DataBlock(0, 35, pt100.elem.Value.Split(' ').Select(w => Convert.ToUInt16(w, 16)).ToList());
 
-            DeviceIdentificator ident = line.Identify(device);
-            Assert.Equal("Analog transmitter", ident.GetParameter("Name"));
-            Assert.Equal("Analog", ident.GetParameter("Output"));
-            Assert.Equal("ASCII", ident.GetParameter("Parameters"));
-            Assert.Equal("Pt100", ident.Linearizations.Single().Name);
-            Assert.False(ident.GetParameterBool("DisableCon"));
+                DeviceIdentificator ident = line.Identify(device);
+                Assert.Equal("Analog transmitter", ident.GetParameter("Name"));
+                Assert.Equal("Analog", ident.GetParameter("Output"));
+                Assert.Equal("ASCII", ident.GetParameter("Parameters"));
+                Assert.Equal("Pt100", ident.Linearizations.Single().Name);
+                Assert.False(ident.GetParameterBool("DisableCon"));
+            }
+            finally
+            {
+                File.Delete(noClass);
+            }
         }
 
         [Fact]

@@ -126,6 +126,9 @@ namespace Devices
 
             foreach (var elem in doc.Descendants("Linear"))
             {//ищет все Linear параметры из файла filename
+                // An entry without a class attribute matches no class and is skipped.
+                if (elem.Attribute("class") == null)
+                    continue;
                 //берет строку классов для текущего Linear параметра
                 string cl = elem.Attribute("class").Value;
                 //разделение на классы
@@ -219,6 +222,9 @@ namespace Devices
             {//поиск Linear-параметра для данных a00 и a20 из файла filename
                 if (classes != null)
                 {
+                    // An entry without a class attribute matches no class and is skipped.
+                    if (elem.Attribute("class") == null)
+                        continue;
                     //берет строку классов для текущего Linear параметра
                     string cl = elem.Attribute("class").Value;
                     //разделение на классы
