@@ -74,7 +74,7 @@ namespace Controls.Output
                 nmrMax.Value = (double)hightest;
                 nmrMin.Value = (double)minimum;
                 // In this mode 0x31 stores max minus width, so the width is added back.
-                decimal maximum = device.Read(0x31)/div + widthDecimal;
+                decimal maximum = (short)device.Read(0x31)/div + widthDecimal;
                 nmrMax.Value = (double)maximum;
                 nmrWidth.Value = (double)widthDecimal;
             }
@@ -82,8 +82,8 @@ namespace Controls.Output
             rbPot.IsChecked = isPot;
             rbValue.IsChecked = !isPot;
 
-            // Width is capped at 32768 codes in display units, e.g. 327.68 with a divisor of 100.
-            MaxHisterezion = (double)(32768 / div);
+            // Width is capped at 32767 codes in display units, e.g. 327.67 with a divisor of 100.
+            MaxHisterezion = (double)(32767 / div);
         }
 
         private double MaxHisterezion = double.PositiveInfinity;
