@@ -70,17 +70,17 @@ namespace DorneZa
 		private void DoDownload(Object obj)
 			{
 			// This runs on the worker thread, so every UI change goes through the Dispatcher.
-			LoadAddress();
-			this.Dispatcher.BeginInvoke(new Action(() =>
-				{
-					pgStatus.Visibility = System.Windows.Visibility.Visible;
-					pgStatus.Maximum = AddressSpace.Count;
-					pgStatus.Value = 0;
-					this.IsEnabled = false;
-				}));
 			try
 				{
-				using (BinaryWriter writer = new BinaryWriter(new FileStream(Path, FileMode.OpenOrCreate, FileAccess.Write)))
+				LoadAddress();
+				this.Dispatcher.BeginInvoke(new Action(() =>
+					{
+						pgStatus.Visibility = System.Windows.Visibility.Visible;
+						pgStatus.Maximum = AddressSpace.Count;
+						pgStatus.Value = 0;
+						this.IsEnabled = false;
+					}));
+				using (BinaryWriter writer = new BinaryWriter(new FileStream(Path, FileMode.Create, FileAccess.Write)))
 					{
 					UInt16 id = Device.Identification();
 					// File layout is two bytes of device identification, then two bytes per
@@ -150,8 +150,8 @@ namespace DorneZa
 						ushort to = Convert.ToUInt16(parts[1], 16);
 
 						// An interval whose start is above its end adds nothing.
-						for (ushort i = from; i <= to; i++)
-							AddressSpace.Add(i);
+						for (int i = from; i <= to; i++)
+							AddressSpace.Add((ushort)i);
 						}
 					else				//single address
 						{
@@ -197,16 +197,16 @@ namespace DorneZa
 
 		private void DoUpload(Object obj)
 			{
-			this.Dispatcher.BeginInvoke(new Action(() =>
-			{
-			    pgStatus.Visibility = System.Windows.Visibility.Visible;
-			    pgStatus.Maximum = AddressSpace.Count;
-			    pgStatus.Value = 0;
-			    this.IsEnabled = false;
-			}));
 			try
 				{
                 LoadAddress();
+				this.Dispatcher.BeginInvoke(new Action(() =>
+				{
+				    pgStatus.Visibility = System.Windows.Visibility.Visible;
+				    pgStatus.Maximum = AddressSpace.Count;
+				    pgStatus.Value = 0;
+				    this.IsEnabled = false;
+				}));
 
 				Byte[] array;
 				using(FileStream stream = new FileStream(Path, FileMode.Open))
@@ -219,8 +219,10 @@ namespace DorneZa
 
 				UInt16 id = Device.Identification();
 
-				// The file must come from the same device type. A mismatch shows the bit-copy
-				// error, and nothing is written.
+				// The file must come from the same device type and hold every address. Otherwise
+				// the bit-copy error shows, and nothing is written.
+				if (array.Length < AddressSpace.Count * 2 + 2)
+					throw new ApplicationException("File too short");
 				if (id != ((UInt16)((array[0] << 8) | array[1])))
 					throw new ApplicationException("Type missmatch");
 

@@ -257,17 +257,16 @@ namespace DorneZa
             {
                 action();
                 // The wait window subscribes to ClosePercent only once it has started, so a fast
-                // action may finish first; waiting up to 6 × 100 ms = 0.6 s gives it time to
-                // subscribe. If it still has not, the event is skipped and Join below waits until
-                // that window closes by other means.
-                for (int i = 0; i < 6 && ClosePercent == null; i++) Thread.Sleep(100);
+                // action may finish first; this waits in steps of 100 ms until it has subscribed,
+                // or until its thread has ended.
+                while (ClosePercent == null && thr.IsAlive) Thread.Sleep(100);
                 if (ClosePercent != null) ClosePercent(this, new EventArgs());
             }
             catch (Exception)
             {
                 // The same wait-and-close runs on failure so the wait window never stays open
                 // behind the error; the exception is then rethrown to the caller's handler.
-                for (int i = 0; i < 6 && ClosePercent == null; i++) Thread.Sleep(100);
+                while (ClosePercent == null && thr.IsAlive) Thread.Sleep(100);
                 if (ClosePercent != null) ClosePercent(this, new EventArgs());
                 throw;
             }
@@ -608,8 +607,15 @@ namespace DorneZa
         {
             // The update runs as an elevated copy of this executable with the argument "update";
             // this call blocks until that process exits, then the device is re-read.
-            RunAsAdmin("update");
-            btnReload_Click(sender, e);
+            try
+            {
+                RunAsAdmin("update");
+                btnReload_Click(sender, e);
+            }
+            catch (Exception ex)
+            {
+                ExHandler.Handle(ex);
+            }
         }
         /// <summary>
         /// Метод запускает процесс с правами админа.
@@ -620,13 +626,15 @@ namespace DorneZa
             info.FileName = Process.GetCurrentProcess().MainModule.FileName;
             info.Arguments = argument;
             info.Verb = "runas";
-            Process runProc = new Process();
-            runProc.StartInfo = info;
-            runProc.Start();
-            // Blocks the calling (UI) thread until the elevated process ends. Its exit code is the
-            // result; the import treats any non-zero value as failure.
-            runProc.WaitForExit();
-            return runProc.ExitCode;
+            using (Process runProc = new Process())
+            {
+                runProc.StartInfo = info;
+                runProc.Start();
+                // Blocks the calling (UI) thread until the elevated process ends. Its exit code is
+                // the result; the import treats any non-zero value as failure.
+                runProc.WaitForExit();
+                return runProc.ExitCode;
+            }
         }
         /// <summary>
         /// Метод обрабатывает кнопку выхода из программы.

@@ -86,7 +86,8 @@ namespace DorneZa.BusesWindow
         {
             bus.PortName = (string)lPortName.SelectedItem;
             // Must match the check in LoadBus, because the baud list is hidden when this is false.
-            if (bus.isSettingable)
+            // A rate that is not in the list leaves nothing selected and BaudRate as it was.
+            if (bus.isSettingable && lBaud.SelectedItem != null)
                 bus.BaudRate = (int)lBaud.SelectedItem;
             result = true;
             Close();

@@ -60,8 +60,8 @@ namespace DorneZa.BusesWindow
 
 		public void New()
 			{
-			// New starts from a default ASCIIbus and shows its values.
-			bus = new ASCIIbus();
+			// New starts from a default Modbus bus and shows its values.
+			bus = new Modbus();
 			LoadBus();
 			}
 

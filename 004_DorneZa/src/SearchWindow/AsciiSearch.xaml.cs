@@ -118,22 +118,23 @@ namespace DorneZa.SearchWindow
             }
             catch (NewDeviceFoundException)
             {
-                // The bus is still open at the rate that answered. The device takes the address
-                // parsed from the reply and is then moved to address A at that rate.
-                char address = ParseAddress(ret);
-                int baud = bus.BaudRate;
-                device.Address = address;
-                device.SetComm('A', baud, true);
-
-                // Kept so the device can be put back on A if the channel B search finds nothing.
-                address = 'A';
-
-                MessageBoxResult rrr = MessageBox.Show(Properties.Resources.dev_a_found_a,
-                    Properties.Resources.search, MessageBoxButton.YesNo,
-                    MessageBoxImage.Question);
-                 
                 try
                 {
+                    // The bus is still open at the rate that answered. The device takes the
+                    // address parsed from the reply and is then moved to address A at that rate.
+                    char address = ParseAddress(ret);
+                    int baud = bus.BaudRate;
+                    device.Address = address;
+                    device.SetComm('A', baud, true);
+
+                    // Kept so the device can be put back on A if the channel B search finds
+                    // nothing.
+                    address = 'A';
+
+                    MessageBoxResult rrr = MessageBox.Show(Properties.Resources.dev_a_found_a,
+                        Properties.Resources.search, MessageBoxButton.YesNo,
+                        MessageBoxImage.Question);
+
                     if (rrr == MessageBoxResult.Yes)
                     {
                         try
