@@ -165,7 +165,7 @@ namespace Devices
 
         public object GetBaudRate()
         {
-            return (Bus as ISerialInterface).BaudRate;
+            return bus.BaudRate;
         }
 
         /// <summary>
@@ -205,16 +205,16 @@ namespace Devices
                 TestReplyOK();
                 Reset();
             }
-            int OptClose = GetBaudRateIndex(baudrate);
+            int baudIndex = GetBaudRateIndex(baudrate);
             // Sent to the new address, since the address change above has already taken effect.
-            bus.Write(String.Format("TV{0}{1}", address, OptClose));
+            bus.Write(String.Format("TV{0}{1}", address, baudIndex));
             TestReplyOK();
             Address = address;
             Reset();
             if (setBus)
             {
                 bus.Close();
-                (Bus as ISerialInterface).BaudRate = baudrate;
+                bus.BaudRate = baudrate;
                 bus.Open();
             }
             else

@@ -25,83 +25,83 @@ namespace DorneZa
                 // type.
                 throw e;
             }
-            catch (Buses.DeviceUnidentifieException ex1)
+            catch (Buses.DeviceUnidentifieException ex)
             {
-                Message(Resources.err_unident, ex1);
+                Message(Resources.err_unident, ex);
             }
-            catch (Buses.InputOutOfRangeException ex3)
+            catch (Buses.InputOutOfRangeException ex)
             {
-                Message(Resources.err_outofrange, ex3);
+                Message(Resources.err_outofrange, ex);
             }
-            catch (Buses.UnknownFunctionException ex4)
+            catch (Buses.UnknownFunctionException ex)
             {
                 // Shares its message with CommandException.
-                Message(Resources.err_cmd, ex4);
+                Message(Resources.err_cmd, ex);
             }
-            catch (Buses.CommandException ex5)
+            catch (Buses.CommandException ex)
             {
-                Message(Resources.err_cmd, ex5);
+                Message(Resources.err_cmd, ex);
             }
-            catch (Buses.UnsupportedFunctionException ex6)
+            catch (Buses.UnsupportedFunctionException ex)
             {
-                Message(Resources.unsupportedfunction, ex6);
+                Message(Resources.unsupportedfunction, ex);
             }
-            catch (Buses.BadRegisterCountException ex7)
+            catch (Buses.BadRegisterCountException ex)
             {
-                Message(Resources.err_regcount, ex7);
+                Message(Resources.err_regcount, ex);
             }
-            catch (Devices.DeviceNotFoundException ex8)
+            catch (Devices.DeviceNotFoundException ex)
             {
-                Message(Resources.err_devicenfound, ex8);
+                Message(Resources.err_devicenfound, ex);
             }
-            catch (Devices.DeviceUnsupportedException ex9)
+            catch (Devices.DeviceUnsupportedException ex)
             {
-                Message(Resources.err_devunsupp, ex9);
+                Message(Resources.err_devunsupp, ex);
             }
-            catch (Devices.ProcolUnsupportedException ex10)
+            catch (Devices.ProcolUnsupportedException ex)
             {
-                Message(Resources.err_protocol, ex10);
+                Message(Resources.err_protocol, ex);
             }
-            catch (Buses.ReadException ex11)
+            catch (Buses.ReadException ex)
             {
-                Message(Resources.err_read, ex11);
+                Message(Resources.err_read, ex);
             }
-            catch (Buses.WriteException ex12)
+            catch (Buses.WriteException ex)
             {
-                Message(Resources.err_write, ex12);
+                Message(Resources.err_write, ex);
             }
-            catch (Buses.OpenBusException ex13)
+            catch (Buses.OpenBusException ex)
             {
-                Message(Resources.err_open, ex13);
+                Message(Resources.err_open, ex);
             }
-            catch (Buses.CRCException ex14)
+            catch (Buses.CRCException ex)
             {
-                Message(Resources.err_crc, ex14);
+                Message(Resources.err_crc, ex);
             }
-            catch (Buses.BusException ex15)
+            catch (Buses.BusException ex)
             {
-                Message(Resources.err_bus, ex15);
+                Message(Resources.err_bus, ex);
             }
-            catch (FormatException ex16)
+            catch (FormatException ex)
             {
-                Message(Resources.err_format, ex16);
+                Message(Resources.err_format, ex);
             }
-            catch (LinearImportException ex18)
+            catch (LinearImportException ex)
             {
-                Message(Resources.err_linearimport, ex18);
+                Message(Resources.err_linearimport, ex);
             }
-            catch (System.Net.WebException ex19)
+            catch (System.Net.WebException ex)
             {
-                Message(Resources.err_copy, ex19);
+                Message(Resources.err_copy, ex);
             }
-            catch (NullReferenceException ex20)
+            catch (NullReferenceException ex)
             {
-                Message(Resources.err_nullreference, ex20);
+                Message(Resources.err_nullreference, ex);
             }
-            catch (Exception ex21)
+            catch (Exception ex)
             {
                 // For unmapped types the exception's own text is put into the message.
-                Message(string.Format(Resources.err_unknw, ex21.Message), ex21);
+                Message(string.Format(Resources.err_unknw, ex.Message), ex);
             }
         }
 

@@ -48,17 +48,16 @@ namespace Controls.Info {
             if (addOR != false) lLinear.Content = str.ToString();
             else lLinear.Content = Properties.Resources.own_linear;
             // Calibrace
-            UInt16 RomOffset;
-            RomOffset = Device.Read(45);
+            UInt16 calibration = Device.Read(45);
             string format = "X";
             // On MODBUS both bytes print in decimal, otherwise in hexadecimal. For example, a word
             // of 0x0315 shows as "03/2015" in hex and "03/2021" in decimal.
             if (((IIdentification)Device).Protocol == Protocols.Modbus) format = "";
             // The high byte of register 45 goes before the slash and the low byte after "/20".
             // Each byte is padded to two digits.
-            byte hFiltr = (byte)(0x00FF & (RomOffset >> 8));
-            byte lFiltr = (byte)(0x00FF & (RomOffset));
-            lCalib.Content = hFiltr.ToString(format).PadLeft(2, '0') + @"/20" + lFiltr.ToString(format).PadLeft(2, '0');
+            byte month = (byte)(0x00FF & (calibration >> 8));
+            byte year = (byte)(0x00FF & calibration);
+            lCalib.Content = month.ToString(format).PadLeft(2, '0') + @"/20" + year.ToString(format).PadLeft(2, '0');
             // The serial is built from register 52 as the high word and register 53 as the low
             // word. A high word of 0x8000 or more gives a negative int.
             int serial = ((int)Device.Read(52) << 16) | (int)Device.Read(53);

@@ -46,16 +46,16 @@ namespace Controls.Output {
         public void Reload() {
             // Reads the raw register words that set the display range; the readings are
             // interpreted only after the scale coefficient is known.
-            ushort chy = this.device.Read(0);
+            ushort lowestCode = this.device.Read(0);
             ushort vmax = this.device.Read(0x20);
             ushort vmin = this.device.Read(47);
             int intvmin;
             // When the first word is not below the upper bound, it is taken as a signed 16-bit
             // value, so 0xFFF6 becomes -10 rather than 65526.
-            if (chy >= vmax)
-                intvmin = (short)chy;
+            if (lowestCode >= vmax)
+                intvmin = (short)lowestCode;
             else
-                intvmin = chy;
+                intvmin = lowestCode;
             ushort cfg = this.device.Read(0x29);
 
             // The coefficient must be worked out before the numeric boxes take their limits,
@@ -147,7 +147,6 @@ namespace Controls.Output {
         /// 1 = 200.
         /// </summary>
         private decimal GetDivideCoef(ushort conf) {
-            decimal res;
             int ten = 1;
             int half = 1;
             decimal adk = (decimal)identificator.GetParameterDouble("ACoef");
@@ -170,8 +169,7 @@ namespace Controls.Output {
             this.numPotHigh.Places = dc;
             if ((conf & 0x0010) == 0)
                 half = 2;
-            res = (decimal)(ten * half) * adk;
-            return res;
+            return ten * half * adk;
         }
 
         /// <summary>

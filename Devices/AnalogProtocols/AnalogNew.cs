@@ -137,19 +137,17 @@ namespace Devices.AnalogProtocols
 
         private float ConvertHexToFloat(string s)
         {
-            int z;
-            z = Convert.ToInt32(s, 16);
-            var r = BitConverter.GetBytes(z);
-            var y = BitConverter.ToSingle(r, 0);
-            return y;
+            int bits = Convert.ToInt32(s, 16);
+            var bytes = BitConverter.GetBytes(bits);
+            return BitConverter.ToSingle(bytes, 0);
         }
 
         private string ConvertFloatToStr(float f)
         {
-            var r = BitConverter.GetBytes(f);
+            var bytes = BitConverter.GetBytes(f);
             // Only the top six hex digits of the IEEE single are sent, so the lowest eight
             // mantissa bits are dropped; 1.0f is 3F800000 and is sent as "3F8000".
-            return BitConverter.ToUInt32(r, 0).ToString("X").PadLeft(8, '0').Substring(0, 6);
+            return BitConverter.ToUInt32(bytes, 0).ToString("X").PadLeft(8, '0').Substring(0, 6);
         }
 
         public float ReadFloat(ushort address)
@@ -159,11 +157,11 @@ namespace Devices.AnalogProtocols
                 bus.Write("TFA2");
             else
                 bus.Write("TCA" + getHex(address));
-            var a = bus.Read();
+            var reply = bus.Read();
             // The float is taken from the last eight hex characters of the reply, whatever
             // precedes them.
-            string b = a.Substring(a.Length - 8, 8);
-            return ConvertHexToFloat(b);
+            string hex = reply.Substring(reply.Length - 8, 8);
+            return ConvertHexToFloat(hex);
         }
 
         public void WriteFloat(ushort address, float data)

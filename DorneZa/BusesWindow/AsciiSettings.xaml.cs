@@ -98,7 +98,7 @@ namespace DorneZa.BusesWindow
             Close();
         }
 
-        private void bTind_Click(object sender, RoutedEventArgs e)
+        private void bFind_Click(object sender, RoutedEventArgs e)
         {
             // The finder is only shown. Nothing it reports is copied into this bus.
             SerialPortFind finder = new SerialPortFind();

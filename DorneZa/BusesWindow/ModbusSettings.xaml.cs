@@ -99,7 +99,7 @@ namespace DorneZa.BusesWindow
 			Close();
 			}
 
-		private void bTind_Click(object sender, RoutedEventArgs e)
+		private void bFind_Click(object sender, RoutedEventArgs e)
 			{
 			SerialPortFind window = new SerialPortFind();
 			window.ShowDialog();

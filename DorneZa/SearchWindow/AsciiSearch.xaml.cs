@@ -131,11 +131,11 @@ namespace DorneZa.SearchWindow
                     // nothing.
                     address = 'A';
 
-                    MessageBoxResult rrr = MessageBox.Show(Properties.Resources.dev_a_found_a,
+                    MessageBoxResult answer = MessageBox.Show(Properties.Resources.dev_a_found_a,
                         Properties.Resources.search, MessageBoxButton.YesNo,
                         MessageBoxImage.Question);
 
-                    if (rrr == MessageBoxResult.Yes)
+                    if (answer == MessageBoxResult.Yes)
                     {
                         try
                         {
