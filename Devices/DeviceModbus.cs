@@ -24,8 +24,8 @@ namespace Devices
         { }
     }
     /// <summary>
-    /// Talks to one device on a Modbus bus using function codes 3, 6, 8 and 17; most members assume
-    /// the bus is an ASCIIbus and throw InvalidCastException otherwise.
+    /// Talks to one device on a Modbus bus using function codes 3, 6, 8 and 17; every member needs
+    /// the Modbus bus that Bus holds.
     /// </summary>
     public class DeviceModbus : IDevice, ISettingable, IIdentification
     {
@@ -43,7 +43,7 @@ namespace Devices
                 // Pause before each request scales inversely with the line speed: at 9600 baud
                 // this is 14 ms, at 19200 it is 7 ms. Throws DivideByZeroException if the baud
                 // rate is zero.
-                return (int)(140000 / ((ASCIIbus)bus).BaudRate);
+                return 140000 / bus.BaudRate;
             }
         }
 
@@ -55,7 +55,7 @@ namespace Devices
         #region Flash operations
         public void Write(UInt16 address, UInt16 data)
         {
-            ((ASCIIbus)bus).Flush();
+            bus.Flush();
             // On non-ACM devices the register map is offset by 0x1000, so register 0x0032 goes out
             // as 0x1032. The parameter is a copy, so the caller's value is unchanged.
             if (!ACM)
@@ -63,14 +63,14 @@ namespace Devices
             System.Threading.Thread.Sleep(WaitTime);
             bus.SendBytes(new byte[]{this.address, 
                 6,
-                (byte) ((address & 0xFF00) >> (byte)8), 
+                (byte) ((address & 0xFF00) >> 8), 
                 (byte)address, (byte) ((data & 0xFF00) >> 8), (byte)data});
 
             byte[] ans;
             ans = bus.RecieveBytes();
             // Function 6 echoes the register and value; a mismatch in either is reported as a
             // failed write. The comparison uses the offset address, matching what was sent.
-            if ((((UInt16)ans[4] << 8 | ans[5]) != data) || (((UInt16)ans[2] << 8 | ans[3]) != address))
+            if (((ans[4] << 8 | ans[5]) != data) || ((ans[2] << 8 | ans[3]) != address))
                 throw new WriteException();
         }
 
@@ -81,7 +81,7 @@ namespace Devices
 
             try
             {
-                ((ASCIIbus)bus).Flush();
+                bus.Flush();
                 if(!ACM)
                     address |= 0x1000;
                 System.Threading.Thread.Sleep(WaitTime);
@@ -239,9 +239,9 @@ namespace Devices
 
         public void GetComm(out int baudRate, out System.IO.Ports.StopBits stop, out System.IO.Ports.Parity parity)
         {
-            baudRate = ((bus as ISerialInterface).BaudRate);
-            stop = ((bus as ISerialInterface).StopBits);
-            parity = ((bus as ISerialInterface).Parity);
+            baudRate = bus.BaudRate;
+            stop = bus.StopBits;
+            parity = bus.Parity;
         }
 
         public void SetComm(Byte address, int baudRate, System.IO.Ports.StopBits stop, System.IO.Ports.Parity parity, bool setBus)
@@ -283,11 +283,11 @@ namespace Devices
             if (setBus)
             {
                 this.Address = address;
-                ((ASCIIbus)bus).Close();
-                (bus as Buses.ISerialInterface).BaudRate = baudRate;
-                (bus as Buses.ISerialInterface).StopBits = stop;
-                (bus as Buses.ISerialInterface).Parity = parity;
-                ((ASCIIbus)bus).Open();
+                bus.Close();
+                bus.BaudRate = baudRate;
+                bus.StopBits = stop;
+                bus.Parity = parity;
+                bus.Open();
             }
         }
 

@@ -182,7 +182,7 @@ namespace DorneZa
                 rbAddones.Items.Clear();
                 if (Bus.isOpen)
                 {
-                    // aadone
+                    // add-ons
                     Addones.AddOnesLoader loader = new Addones.AddOnesLoader(Protocol, DevIdent, Bus, Device);
                     bool visible = false;
                     foreach (Addones.AddOne addone in loader.GetAddones())
@@ -695,8 +695,7 @@ namespace DorneZa
         /// </summary>
         static string GetPath()
         {
-            string path = System.IO.Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
-            return path;
+            return System.IO.Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
         }
         /// <summary>
         /// Метод выбирает протокол Analog

@@ -84,11 +84,10 @@ namespace Controls.Output
         /// </summary>
         decimal GetDivideCoef(ushort conf)
         {
-            decimal answ;
             int divDX = 1;
             int divInOut = 1;
             // An ACoef of zero would divide by zero, so it falls back to 1.
-            decimal ACoef = (decimal)(double)identificator.GetParameterDouble("ACoef");
+            decimal ACoef = (decimal)identificator.GetParameterDouble("ACoef");
             if(ACoef == 0M)
                 ACoef = 1M;
             var b = numericChange.DecimalPlaces.Place0;
@@ -115,8 +114,7 @@ namespace Controls.Output
                 divInOut = 2;
 
             // Example: Dx code 2 with bit 4 clear and ACoef 1 gives 100 * 2 * 1 = 200.
-            answ = divDX * divInOut * ACoef;
-            return answ;
+            return divDX * divInOut * ACoef;
         }
 
         public void Save()

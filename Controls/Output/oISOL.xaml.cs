@@ -63,8 +63,7 @@ namespace Controls.Output
             {
                 coef = 2;
             }
-            decimal res = (decimal)(coef * div) * at;
-            return res;
+            return coef * div * at;
         }
 
         private double Histeresion = 10.0;

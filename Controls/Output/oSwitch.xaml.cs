@@ -163,8 +163,7 @@ namespace Controls.Output
             {
                 coef = 2;
             }
-            decimal res = (decimal)(coef * div) * at;
-            return res;
+            return coef * div * at;
         }
 
         private void nmrLow_ValueChanged(object sender, EventArgs e)

@@ -52,8 +52,8 @@ namespace Controls.Parameter
 			// Registers 712 and 713 together hold one bit per measured item: 712 has bits 0-15 (U
 			// to Q1), 713 continues with Q2 at bit 0 through F at bit 10. The bit numbers here
 			// must match Save exactly.
-			ushort data1 = Device.Read((ushort)712);
-			ushort data2 = Device.Read((ushort)713);
+			ushort data1 = Device.Read(712);
+			ushort data2 = Device.Read(713);
 
 			// Visibility only hides a checkbox; a hidden item still keeps and saves its device
 			// bit.
@@ -95,7 +95,7 @@ namespace Controls.Parameter
 
 			// Register 704 carries the frequency in bits 6 (50 Hz) and 7 (60 Hz); both can be read
 			// as set or both clear, and the radio buttons then show that as given.
-			ushort data3 = Device.Read((ushort)704);
+			ushort data3 = Device.Read(704);
 			cFreq50.IsChecked = TestBit(data3, 6);
 			cFreq60.IsChecked = TestBit(data3, 7);
 
@@ -295,16 +295,16 @@ namespace Controls.Parameter
 
 			SetBit(ref data2, cMeasF.IsChecked, 10);
 
-			Device.Write((ushort)712, data1);
-			Device.Write((ushort)713, data2);
+			Device.Write(712, data1);
+			Device.Write(713, data2);
 
 			// Read-modify-write: mask 0xFF3F clears only bits 6 and 7, e.g. 0x00C5 becomes 0x0005
 			// before the chosen frequency bit is set, keeping the other settings in 704.
-			ushort data3 = Device.Read((ushort)704);
+			ushort data3 = Device.Read(704);
 			data3 &= 0xFF3F;
 			SetBit(ref data3, cFreq50.IsChecked, 6);
 			SetBit(ref data3, cFreq60.IsChecked, 7);
-			Device.Write((ushort)704, data3);
+			Device.Write(704, data3);
 		}
 
 		/// <summary>
